@@ -11,6 +11,6 @@ public enum GameStates {
 /// Explicit values give each scene name a fixed integer.
 /// </summary>
 public enum Scenes {
-    start = 0,
+    startScene = 0,
     game = 1 
 }
