@@ -162,16 +162,16 @@ public class CycleController : MonoBehaviour {
             if (startMeasureBackWheelRiding) {
                 backWheeEndPos = transform.position.x;
                 startMeasureBackWheelRiding = false;
-                // The running total is added and then divided again. For example, a total of 3 and
-                // a 40-unit ride gives (3 + 40) / 10 = 4.
-                ridingOnBackWheel = (int)((ridingOnBackWheel + (backWheeEndPos - backWheelStartpos)) / 10);
+                // Each ride adds its own meters. For example, a total of 3 and a 40-unit ride gives
+                // 3 + 40 / 10 = 7.
+                ridingOnBackWheel += (int)((backWheeEndPos - backWheelStartpos) / 10);
                 Debug.Log(" stop ridingon back wheel ");
             }
 
             if (startMeasureFrontWheelRiding) {
                 frontWheelEndPos = transform.position.x;
                 startMeasureFrontWheelRiding = false;
-                ridingOnFrontWheel = (int)((ridingOnFrontWheel + (frontWheelEndPos - frontWheelStartPos)) / 10);
+                ridingOnFrontWheel += (int)((frontWheelEndPos - frontWheelStartPos) / 10);
                 Debug.Log(" stop ridingon front wheel ");
             }
         }
