@@ -28,11 +28,12 @@ public class BicycleController : MonoBehaviour {
 			anim = GetComponent<Animator>();
 		}
 		if(gameManager == false){
+			gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
 		}
 	}
 	
 	void Start () {
-
+		ScoreManager = GameObject.FindGameObjectWithTag("ScoreManager");
 	}
 	
 	void Update () {
