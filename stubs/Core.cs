@@ -86,10 +86,10 @@ namespace UnityEngine {
 
     public class Rigidbody2D : Component {
         public Vector2 velocity;
-        public float rotation, angularVelocity, mass = 1, inertia = 1;
+        public float rotation, mass = 1, inertia = 1;
         public RigidbodyConstraints2D constraints;
         Vector2 force;
-        float torque;
+        float torque, angularVelocity;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => this.force += force;
         public void AddTorque(float torque) => this.torque += torque;
