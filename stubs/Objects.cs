@@ -46,8 +46,8 @@ namespace UnityEngine {
             var component = Attach((Component)Activator.CreateInstance(type));
             // As the serializer does: inspector classes get an instance that values can be set on.
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.FieldType.IsClass && f.FieldType.Attributes.HasFlag(TypeAttributes.Serializable)
-                    && f.FieldType.GetConstructor(Type.EmptyTypes) != null && f.GetValue(component) == null) {
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.FieldType.IsDefined(typeof(SerializableAttribute), false)
+                    && f.FieldType.IsClass && f.FieldType.GetConstructor(Type.EmptyTypes) != null && f.GetValue(component) == null) {
                     f.SetValue(component, Activator.CreateInstance(f.FieldType));
                 }
             }
