@@ -199,7 +199,7 @@ namespace UnityEngine {
             Each("Update");
             foreach (var b in Live()) {
                 foreach (var r in b.routines.ToArray()) {
-                    if (r.frame < Time.frameCount && r.until <= Time.time && !b.destroyed) {
+                    if (r.frame < Time.frameCount && r.until <= Time.time) {
                         b.routines.Remove(r);
                         b.Resume(r.routine);
                     }
@@ -237,7 +237,7 @@ namespace UnityEngine {
         }
 
         static void Each(string message) {
-            foreach (var b in Live().Where(b => b.started && !b.destroyed)) Send(b, message);
+            foreach (var b in Live().Where(b => b.started)) Send(b, message);
         }
 
         // Messages are found by name, private methods included, as the engine does.
