@@ -91,6 +91,7 @@ public static class Example {
         var camera = Add<CAmeraController>("Main Camera");
         camera.player = bike.gameObject;
         camera.smooThtimeX = 0.2f;
+        camera.smooThtimeY = 0.2f;
         camera.smooThtimeZ = 0.5f;
         camera.transform.position = new Vector3(3, 2, -35);
         var background = Add<bgFollow>("Background");
@@ -141,7 +142,7 @@ public static class Example {
     }
 
     static void Show(GameManager gameManager) {
-        Console.WriteLine($"scene {SceneManager.GetActiveScene().name}, gameState {gameManager.gameState}, timeScale {Time.timeScale}");
+        Console.WriteLine($"scene {SceneManager.GetActiveScene().name}, gameState {gameManager.gameState}, timeScale {Time.timeScale}, fixedDeltaTime {Time.fixedDeltaTime}");
         Console.Write("canvases:");
         foreach (var canvas in new[] { Field<object>(gameManager, "startUiCanvas"), Field<object>(gameManager, "uiCanvas") }) {
             foreach (var field in canvas.GetType().GetFields()) {

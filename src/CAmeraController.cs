@@ -35,7 +35,7 @@ public class CAmeraController : MonoBehaviour {
         // The camera only tracks while playing, so it stays still on pause and game over.
         if(gameManager.gameState == GameStates.isPlaying) {
             float posX = Mathf.SmoothDamp(transform.position.x, player.transform.position.x + offset.x, ref velocity.x, smooThtimeX);
-            float posY = Mathf.SmoothDamp(transform.position.y, player.transform.position.y + offset.y, ref velocity.y, smooThtimeX);
+            float posY = Mathf.SmoothDamp(transform.position.y, player.transform.position.y + offset.y, ref velocity.y, smooThtimeY);
 
             velocityX = player.GetComponent<CycleController>().rb.velocity.x;
             // Above 10 units/s of forward speed the camera eases back to 40 behind the player, 1.5

@@ -104,8 +104,8 @@ public class CycleController : MonoBehaviour {
 
     /// <summary>
     /// Stamina grows while Gas is held and is capped at maxPeddlingTime. Reaching the cap clears
-    /// move, which stops FixedUpdate until Gas is pressed again. With Horizontal at or below zero
-    /// it drains at eight times the elapsed time.
+    /// move, which stops FixedUpdate until Gas is pressed again. Once Gas is released, with
+    /// Horizontal at or below zero it drains at eight times the time since the release.
     /// </summary>
     private void ContinousPeddlingTime() {
         if (SimpleInput.GetButtonDown("Gas")) {
@@ -133,7 +133,7 @@ public class CycleController : MonoBehaviour {
             
         }
 
-        if (peddlingTime > 0 && SimpleInput.GetAxisRaw("Horizontal") <= 0) {
+        if (peddlingTime > 0 && SimpleInput.GetAxisRaw("Horizontal") <= 0 && !SimpleInput.GetButton("Gas")) {
             // For example, minusTime 4 and 0.25 s since release gives 4 - 2 = 2. The check runs
             // before the subtraction, so the last step can leave a value below zero.
             peddlingTime = minusTime - ((Time.time - gasButtonReleseTime) * 8f);            
@@ -147,12 +147,11 @@ public class CycleController : MonoBehaviour {
 
     /// <summary>
     /// Measurement starts when only one wheel touches and the body angle is inside the window. The
-    /// start position is re-taken every frame the angle stays inside it. Measurement ends when both
-    /// wheels touch.
+    /// start position is taken on the first such frame. Measurement ends when both wheels touch.
     /// </summary>
     private void CalculateSingleWheelRiding() {
         if (backWheelScript.backWheelCollide && !frontWheelScript.frontWheelCollide) {
-            if (rb.rotation > 10 && rb.rotation < 15) {
+            if (rb.rotation > 10 && rb.rotation < 15 && !startMeasureBackWheelRiding) {
                 startMeasureBackWheelRiding = true;
                 backWheelStartpos = transform.position.x;
                 Debug.Log("BackWheelRidingStart");
@@ -176,7 +175,7 @@ public class CycleController : MonoBehaviour {
             }
         }
         else if (!backWheelScript.backWheelCollide && frontWheelScript.frontWheelCollide) {
-            if (rb.rotation > -15 && rb.rotation < -10) {
+            if (rb.rotation > -15 && rb.rotation < -10 && !startMeasureFrontWheelRiding) {
                 startMeasureFrontWheelRiding = true;
                 frontWheelStartPos = transform.position.x;
                 Debug.Log("Front WheelRidingStart");

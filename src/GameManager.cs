@@ -45,6 +45,7 @@ public class GameManager : MonoBehaviour {
         // WaitForSeconds uses scaled time, so at 0.05 this 0.15 s wait lasts about 3 real seconds.
         yield return new WaitForSeconds(0.15f);
         Time.timeScale = 1f;
+        Time.fixedDeltaTime = 0.02f;
         Debug.Log("Stop");
     }
     #endregion
@@ -152,17 +153,19 @@ public class GameManager : MonoBehaviour {
     }
     public void OnClickRestart()
     {
-        if (gameState == GameStates.isPause) {
+        if (gameState == GameStates.isPause || gameState == GameStates.isGameOver) {
             gameState = GameStates.isPlaying;
-            // Time.timeScale is global and survives a scene load, so it is reset before the
-            // reload.
+            // Time.timeScale and the physics step are global and survive a scene load, and the
+            // load ends the slow motion's coroutine, so both are reset before the reload.
             Time.timeScale = 1;
+            Time.fixedDeltaTime = 0.02f;
         }
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
     public void onClickHome() {
-        if (gameState == GameStates.isPause) {
+        if (gameState == GameStates.isPause || gameState == GameStates.isGameOver) {
             Time.timeScale = 1;
+            Time.fixedDeltaTime = 0.02f;
         }
         gameState = GameStates.isStart;
         // Loads build index 0, the start scene in the build order.

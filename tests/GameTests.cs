@@ -70,7 +70,11 @@ public class GameTests {
         Assert.False(bike);
         Assert.Equal(("Forest Hill", 1f), (SceneManager.GetActiveScene().name, Time.timeScale));
         Assert.Equal((GameStates.isPlaying, "inGameCanvas"), (Manager.gameState, Shown()));
-        Run("click onClickHome");
+        // From game over, before the slow motion ends, both leave it.
+        Run("touch body", "click OnClickRestart");
+        Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
+        Run("touch body", "click onClickHome");
+        Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
         Assert.Equal(("Start", GameStates.isStart), (SceneManager.GetActiveScene().name, Manager.gameState));
         Assert.Equal("startCanvas", Shown());
     }
@@ -125,6 +129,8 @@ public class GameTests {
         Run("axis Horizontal 0.3", "hold Gas", "wait 0.1");
         Assert.True(bike.move);
         Assert.True(bike.rb.velocity.x > speed);
+        Run("axis Horizontal -1", "wait 0.5");
+        Assert.InRange(bike.peddlingTime, 1, 3);
     }
 
     [Fact]
@@ -146,11 +152,10 @@ public class GameTests {
         Assert.Equal(2, PlayerPrefs.GetInt("highScore"));
     }
 
-    // Lifts one wheel with the body's angle in its window, leaves the window, rides to x and lands.
+    // Lifts one wheel with the body at the angle, rides to x and lands.
     static void Ride(CycleController bike, string lifted, float angle, float x) {
         bike.rb.rotation = angle;
         Run("leave " + lifted, "wait 0.05");
-        bike.rb.rotation = angle * 2;
         bike.transform.position = new Vector3(x, 0, 0);
         Run("wait 0.05", "touch " + lifted, "wait 0.05");
     }
@@ -181,7 +186,7 @@ public class GameTests {
         Assert.Equal(0.05f, Time.timeScale);
         Assert.True(bike.transform.position.x > rider.transform.position.x + 1);
         Run("wait 0.2");
-        Assert.Equal(1, Time.timeScale);
+        Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
         Run("touch body");
         Assert.Equal(1, Time.timeScale);
         Run("click onClickContinue");
