@@ -70,7 +70,7 @@ public class GameTests {
         Assert.False(bike);
         Assert.Equal(("Forest Hill", 1f), (SceneManager.GetActiveScene().name, Time.timeScale));
         Assert.Equal((GameStates.isPlaying, "inGameCanvas"), (Manager.gameState, Shown()));
-        // From game over, before the slow motion ends, both leave it.
+        // Restart and home from game over, while the slow motion runs, also put time back.
         Run("touch body", "click OnClickRestart");
         Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
         Run("touch body", "click onClickHome");
