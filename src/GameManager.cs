@@ -168,8 +168,7 @@ public class GameManager : MonoBehaviour {
             Time.fixedDeltaTime = 0.02f;
         }
         gameState = GameStates.isStart;
-        // Loads build index 0, the start scene in the build order.
-        SceneManager.LoadScene(0);
+        SceneManager.LoadScene((int)Scenes.startScene);
     }
     public void onClickStartSceneContinue() {
         startUiCanvas.startCanvas.SetActive(false);
@@ -190,8 +189,7 @@ public class GameManager : MonoBehaviour {
 
     public void onClickForestHillButton()
     {
-        // Loads build index 1 from the build order.
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene((int)Scenes.game);
     }
 
 

@@ -8,7 +8,7 @@ public enum GameStates {
 }
 
 /// <summary>
-/// Explicit values give each scene name a fixed integer.
+/// Each value is the scene's index in the build order, which GameManager loads by.
 /// </summary>
 public enum Scenes {
     startScene = 0,
