@@ -42,11 +42,11 @@ public class CAmeraController : MonoBehaviour {
             // times slower. Any other speed eases it to 30.
             if (velocityX > 10f)
             {
-                posZ = Mathf.SmoothDamp(transform.position.z, player.transform.position.z + -40, ref velocity.z, smooThtimeZ * 1.5f);
+                posZ = Mathf.SmoothDamp(transform.position.z, player.transform.position.z - 40, ref velocity.z, smooThtimeZ * 1.5f);
             }
             else if (velocityX < 20)
             {
-                posZ = Mathf.SmoothDamp(transform.position.z, player.transform.position.z + -30, ref velocity.z, smooThtimeZ);
+                posZ = Mathf.SmoothDamp(transform.position.z, player.transform.position.z - 30, ref velocity.z, smooThtimeZ);
             }
 
 

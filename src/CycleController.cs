@@ -216,7 +216,7 @@ public class CycleController : MonoBehaviour {
                 rb.constraints = RigidbodyConstraints2D.None;
             }
             
-            cycleSpeed = new Vector2(rb.velocity.x, rb.velocity.y);
+            cycleSpeed = rb.velocity;
             // Caps total speed but keeps the direction. With maxSpeed 10, a velocity of (8, 8)
             // becomes about (7.07, 7.07).
             if (cycleSpeed.magnitude > movementSetting.maxSpeed) {

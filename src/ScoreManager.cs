@@ -78,8 +78,8 @@ public class ScoreManager : MonoBehaviour
     }
 
     public void RidingOnSingleWheel(int frontWheelAmount, int backWheelAmount) {
-        ridingOnFrontWheelText.text = string.Empty + frontWheelAmount + "m"; 
-        ridingOnBackWheelText.text = string.Empty + backWheelAmount + "m"; 
+        ridingOnFrontWheelText.text = frontWheelAmount + "m"; 
+        ridingOnBackWheelText.text = backWheelAmount + "m"; 
     }
     public void GameOver()
     {
@@ -91,7 +91,7 @@ public class ScoreManager : MonoBehaviour
             highScore = PlayerPrefs.GetInt("highScore");
         }
         HighScoreText.text = highScore.ToString();
-        distanceText.text = string.Empty + meters + "m"; 
+        distanceText.text = meters + "m"; 
         gameOverScoreText.text = score.ToString();
     }
 
@@ -100,9 +100,9 @@ public class ScoreManager : MonoBehaviour
         float value = hitPoint / maxHitPoint;
         currentHealthBarImage.rectTransform.localScale = new Vector3(value, 1, 1);
         Color currentcolor = currentHealthBarImage.color;
-        currentcolor.a = hitPoint / maxHitPoint;
+        currentcolor.a = value;
         Color bgcolor = bgHealthBarImage.color;
-        bgcolor.a = hitPoint / maxHitPoint;
+        bgcolor.a = value;
         currentHealthBarImage.color = currentcolor;
         bgHealthBarImage.color = bgcolor;
     }
