@@ -15,7 +15,7 @@ public class BicycleController : MonoBehaviour {
 	
 	bool dead = false;
 
-    GameObject ScoreManager;
+    GameObject scoreManagerObject;
     GameManager gameManager;
 
 	#region Initilaization
@@ -33,7 +33,7 @@ public class BicycleController : MonoBehaviour {
 	}
 	
 	void Start () {
-		ScoreManager = GameObject.FindGameObjectWithTag("ScoreManager");
+		scoreManagerObject = GameObject.FindGameObjectWithTag("ScoreManager");
 	}
 	
 	void Update () {
@@ -61,12 +61,12 @@ public class BicycleController : MonoBehaviour {
 
 				// JointMotor2D is a struct, so it must be built and assigned back to the joint as
 				// a whole to take effect.
-				JointMotor2D jm = new JointMotor2D();
+				JointMotor2D motor = new JointMotor2D();
 
-				jm.motorSpeed = movementSetting.movement;
-				jm.maxMotorTorque = movementSetting.rotatTorqu;
+				motor.motorSpeed = movementSetting.movement;
+				motor.maxMotorTorque = movementSetting.rotatTorqu;
 
-				physicSetting.backWheel.motor = jm;
+				physicSetting.backWheel.motor = motor;
 			}
 
 			physicSetting.rb.AddTorque(-movementSetting.rotation * movementSetting.rotationSpeed);
@@ -109,7 +109,7 @@ public class BicycleController : MonoBehaviour {
 		
 		dead = true;
 
-        ScoreManager.GetComponent<ScoreManager>().GameOver();
+        scoreManagerObject.GetComponent<ScoreManager>().GameOver();
 		
 		Debug.Log("GameOver");
 		
