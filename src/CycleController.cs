@@ -99,8 +99,8 @@ public class CycleController : MonoBehaviour {
         ContinousPeddlingTime();
     }
 
-    private float plusTime;
-    private float minusTime;
+    private float peddlingTimeAtPress;
+    private float peddlingTimeAtRelease;
 
     /// <summary>
     /// Stamina grows while Gas is held and is capped at maxPeddlingTime. Reaching the cap clears
@@ -110,20 +110,20 @@ public class CycleController : MonoBehaviour {
     private void ContinousPeddlingTime() {
         if (SimpleInput.GetButtonDown("Gas")) {
             peddlingStartTime = Time.time;
-            // On the press frame the elapsed time is 0, so plusTime equals the stored value. For
+            // On the press frame the elapsed time is 0, so this is the stored value. For
             // example, 2 s stored plus 1.5 s held gives 3.5.
-            plusTime = peddlingTime + (Time.time - peddlingStartTime);
+            peddlingTimeAtPress = peddlingTime + (Time.time - peddlingStartTime);
             move = true;
         }
 
         if (SimpleInput.GetButtonUp("Gas")) {
             gasButtonReleseTime = Time.time;
-            // As on press, the elapsed time here is 0, so minusTime is the value at release.
-            minusTime = peddlingTime - (Time.time - gasButtonReleseTime);
+            // As on press, the elapsed time here is 0.
+            peddlingTimeAtRelease = peddlingTime - (Time.time - gasButtonReleseTime);
         }
 
         if (SimpleInput.GetButton("Gas")) {
-            peddlingTime = plusTime + (Time.time - peddlingStartTime);
+            peddlingTime = peddlingTimeAtPress + (Time.time - peddlingStartTime);
             
         }
 
@@ -134,9 +134,9 @@ public class CycleController : MonoBehaviour {
         }
 
         if (peddlingTime > 0 && SimpleInput.GetAxisRaw("Horizontal") <= 0 && !SimpleInput.GetButton("Gas")) {
-            // For example, minusTime 4 and 0.25 s since release gives 4 - 2 = 2. The check runs
+            // For example, 4 at release and 0.25 s since then gives 4 - 2 = 2. The check runs
             // before the subtraction, so the last step can leave a value below zero.
-            peddlingTime = minusTime - ((Time.time - gasButtonReleseTime) * 8f);            
+            peddlingTime = peddlingTimeAtRelease - ((Time.time - gasButtonReleseTime) * 8f);            
         }
 
         scoreManager.UpdateHelthBar(peddlingTime, maxPeddlingTime);
